@@ -292,8 +292,8 @@ namespace BTWUIHid
                 return;
             }
 
-            // parse the command arguments for /deviceAddr=<string>
-            String argumentFormat = "(?<argname>/\\w+)=(?<argvalue>\\w+)";
+            // parse the command arguments for /deviceAddr=<string> and the /UsePC and /PeerConnected switches
+            String argumentFormat = "(?<argname>/\\w+)(=(?<argvalue>\\w+))?";
 
             foreach (String argument in e.Args)
             {
