@@ -3,8 +3,7 @@
 namespace BTSTACKSERVERLib
 {
     using System;
-    using System.Collections.Generic;
-    using System.Linq;
+    using System.Collections;
     using System.Runtime.InteropServices;
     using System.Runtime.InteropServices.ComTypes;
     using System.Threading;
@@ -13,24 +12,38 @@ namespace BTSTACKSERVERLib
     // connection point, as remove_X does for the last sink. Teardown lets no exception out.
     internal static class EventProviderTeardown
     {
-        internal static void Release(IConnectionPoint connectionPoint, IEnumerable<int> cookies)
+        internal static void Release<TSinkHelper>(object provider, ref IConnectionPoint connectionPoint, ref ArrayList sinkHelpers, Func<TSinkHelper, int> cookieOf)
         {
-            foreach (int cookie in cookies)
+            Monitor.Enter(provider);
+            try
             {
+                if (connectionPoint == null)
+                {
+                    return;
+                }
+                foreach (TSinkHelper helper in sinkHelpers)
+                {
+                    try
+                    {
+                        connectionPoint.Unadvise(cookieOf(helper));
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
                 try
                 {
-                    connectionPoint.Unadvise(cookie);
+                    Marshal.ReleaseComObject(connectionPoint);
                 }
                 catch (Exception)
                 {
                 }
+                connectionPoint = null;
+                sinkHelpers = null;
             }
-            try
+            finally
             {
-                Marshal.ReleaseComObject(connectionPoint);
-            }
-            catch (Exception)
-            {
+                Monitor.Exit(provider);
             }
         }
     }
@@ -39,20 +52,7 @@ namespace BTSTACKSERVERLib
     {
         private void Finalize()
         {
-            Monitor.Enter(this);
-            try
-            {
-                if (this.m_ConnectionPoint != null)
-                {
-                    EventProviderTeardown.Release(this.m_ConnectionPoint, this.m_aEventSinkHelpers.Cast<_IBTGAPEvents_SinkHelper>().Select(helper => helper.m_dwCookie).ToList());
-                    this.m_ConnectionPoint = null;
-                    this.m_aEventSinkHelpers = null;
-                }
-            }
-            finally
-            {
-                Monitor.Exit(this);
-            }
+            EventProviderTeardown.Release<_IBTGAPEvents_SinkHelper>(this, ref this.m_ConnectionPoint, ref this.m_aEventSinkHelpers, helper => helper.m_dwCookie);
         }
     }
 
@@ -60,20 +60,7 @@ namespace BTSTACKSERVERLib
     {
         private void Finalize()
         {
-            Monitor.Enter(this);
-            try
-            {
-                if (this.m_ConnectionPoint != null)
-                {
-                    EventProviderTeardown.Release(this.m_ConnectionPoint, this.m_aEventSinkHelpers.Cast<_IBTMApiEvents_SinkHelper>().Select(helper => helper.m_dwCookie).ToList());
-                    this.m_ConnectionPoint = null;
-                    this.m_aEventSinkHelpers = null;
-                }
-            }
-            finally
-            {
-                Monitor.Exit(this);
-            }
+            EventProviderTeardown.Release<_IBTMApiEvents_SinkHelper>(this, ref this.m_ConnectionPoint, ref this.m_aEventSinkHelpers, helper => helper.m_dwCookie);
         }
     }
 
@@ -81,20 +68,7 @@ namespace BTSTACKSERVERLib
     {
         private void Finalize()
         {
-            Monitor.Enter(this);
-            try
-            {
-                if (this.m_ConnectionPoint != null)
-                {
-                    EventProviderTeardown.Release(this.m_ConnectionPoint, this.m_aEventSinkHelpers.Cast<_IBTDUNApiEvents_SinkHelper>().Select(helper => helper.m_dwCookie).ToList());
-                    this.m_ConnectionPoint = null;
-                    this.m_aEventSinkHelpers = null;
-                }
-            }
-            finally
-            {
-                Monitor.Exit(this);
-            }
+            EventProviderTeardown.Release<_IBTDUNApiEvents_SinkHelper>(this, ref this.m_ConnectionPoint, ref this.m_aEventSinkHelpers, helper => helper.m_dwCookie);
         }
     }
 }
