@@ -303,8 +303,8 @@ namespace BTWUIHid
                     switch (match.Groups["argname"].Value)
                     {
                         case "/deviceAddr":
-                            // The value is later parsed as hex, e.g. "1A2B" becomes 6699. "FFFFFF"
-                            // skips the device-specific setup below.
+                            // The value is later parsed as hex, e.g. "1A2B" becomes 6699. "FFFFFF",
+                            // like a missing or empty address, skips the device-specific setup below.
                             m_sdeviceAddr = match.Groups["argvalue"].Value;
                             break;
                         case "/UsePC":
@@ -336,7 +336,7 @@ namespace BTWUIHid
                 System.Diagnostics.Trace.WriteLine("-App.app_Startup  - No command line arguments");
                 return;
             }
-            if (m_sdeviceAddr.ToUpper() != "FFFFFF")
+            if (!String.IsNullOrEmpty(m_sdeviceAddr) && m_sdeviceAddr.ToUpper() != "FFFFFF")
             {
                 m_btwConfig = new BTWConfig(long.Parse(m_sdeviceAddr, System.Globalization.NumberStyles.HexNumber));
                 m_appStartupRetCode = m_btwConfig.Initialize();
@@ -373,7 +373,7 @@ namespace BTWUIHid
 
             // The pairing wizard runs only for an iOS peer that is not yet paired as HID, and only
             // without /UsePC.
-            if (IsPeer_iOS() && m_btwConfig.IsPairedAsHid() == 0 && !m_bUsePC)
+            if (m_btwConfig != null && IsPeer_iOS() && m_btwConfig.IsPairedAsHid() == 0 && !m_bUsePC)
             {
                 m_btwConfig.ODS(false, "discoverable check");
                 IntPtr hRadio = IntPtr.Zero;
