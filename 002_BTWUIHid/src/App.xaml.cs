@@ -359,6 +359,7 @@ namespace BTWUIHid
                 if (!m_btwConfig.IsHidDeviceAllowed())
                 {
                     m_btwConfig.Uninitialize();
+                    m_btwConfig = null;
                     Application.Current.Shutdown();
                     System.Diagnostics.Trace.WriteLine("-IsHidDeviceAllowed() == false");
                     return;
