@@ -11,7 +11,7 @@ namespace BTSTACKSERVERLib.Example
         {
             if (args.Length == 0)
             {
-                Console.WriteLine("usage: dotnet run --project 001_BTSTACKSERVERLib/example -- <device name> [<device name> ...]");
+                Console.WriteLine("usage: dotnet run --project BTSTACKSERVERLib/example -- <device name> [<device name> ...]");
                 return 1;
             }
 
