@@ -172,10 +172,8 @@ namespace BTSTACKSERVERLib
 
         private void Init()
         {
-            IConnectionPoint obj2;
-            Guid guid = new Guid(new byte[] { 0xff, 0x43, 0xbb, 0x7f, 0x8e, 0x54, 0x6e, 0x4a, 0xa4, 0x45, 0x15, 0xbc, 0xa2, 0x91, 0xec, 0x31 });
-            ((IConnectionPointContainer) this.m_wkConnectionPointContainer.Target).FindConnectionPoint(ref guid, out obj2);
-            this.m_ConnectionPoint = (IConnectionPoint) obj2;
+            Guid guid = typeof(_IBTGAPEvents).GUID;
+            ((IConnectionPointContainer) this.m_wkConnectionPointContainer.Target).FindConnectionPoint(ref guid, out this.m_ConnectionPoint);
             this.m_aEventSinkHelpers = new ArrayList();
         }
 
@@ -561,10 +559,8 @@ namespace BTSTACKSERVERLib
 
         private void Init()
         {
-            IConnectionPoint obj2;
-            Guid guid = new Guid(new byte[] { 0x92, 0xca, 5, 0x59, 0x87, 0x5e, 0xd4, 0x11, 0x98, 0xec, 0, 0x60, 8, 0xbf, 0x43, 12 });
-            ((IConnectionPointContainer) this.m_wkConnectionPointContainer.Target).FindConnectionPoint(ref guid, out obj2);
-            this.m_ConnectionPoint = (IConnectionPoint) obj2;
+            Guid guid = typeof(_IBTMApiEvents).GUID;
+            ((IConnectionPointContainer) this.m_wkConnectionPointContainer.Target).FindConnectionPoint(ref guid, out this.m_ConnectionPoint);
             this.m_aEventSinkHelpers = new ArrayList();
             
         }
@@ -772,10 +768,8 @@ namespace BTSTACKSERVERLib
 
         private void Init()
         {
-            IConnectionPoint obj2;
-            Guid guid = new Guid(new byte[] { 0x41, 3, 0x36, 0xbb, 0xa7, 0x57, 0x99, 0x4d, 0x86, 0xa8, 0x97, 15, 0x40, 0xe3, 13, 0xed });
-            ((IConnectionPointContainer) this.m_wkConnectionPointContainer.Target).FindConnectionPoint(ref guid, out obj2);
-            this.m_ConnectionPoint = (IConnectionPoint) obj2;
+            Guid guid = typeof(_IBTDUNApiEvents).GUID;
+            ((IConnectionPointContainer) this.m_wkConnectionPointContainer.Target).FindConnectionPoint(ref guid, out this.m_ConnectionPoint);
             this.m_aEventSinkHelpers = new ArrayList();
         }
 
