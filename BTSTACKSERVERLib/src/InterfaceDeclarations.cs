@@ -186,12 +186,12 @@ namespace BTSTACKSERVERLib
                 {
                     this.Init();
                 }
-                _IBTGAPEvents_SinkHelper obj2 = new _IBTGAPEvents_SinkHelper();
+                _IBTGAPEvents_SinkHelper helper = new _IBTGAPEvents_SinkHelper();
                 int pdwCookie = 0;
-                this.m_ConnectionPoint.Advise(obj2, out pdwCookie);
-                obj2.m_dwCookie = pdwCookie;
-                obj2.m_DiscoveryEventDelegate = value;
-                this.m_aEventSinkHelpers.Add(obj2);
+                this.m_ConnectionPoint.Advise(helper, out pdwCookie);
+                helper.m_dwCookie = pdwCookie;
+                helper.m_DiscoveryEventDelegate = value;
+                this.m_aEventSinkHelpers.Add(helper);
             }
             finally
             {
@@ -246,12 +246,12 @@ namespace BTSTACKSERVERLib
                 {
                     this.Init();
                 }
-                _IBTGAPEvents_SinkHelper obj2 = new _IBTGAPEvents_SinkHelper();
+                _IBTGAPEvents_SinkHelper helper = new _IBTGAPEvents_SinkHelper();
                 int pdwCookie = 0;
-                this.m_ConnectionPoint.Advise(obj2, out pdwCookie);
-                obj2.m_dwCookie = pdwCookie;
-                obj2.m_DeviceFoundDelegate = value;
-                this.m_aEventSinkHelpers.Add(obj2);
+                this.m_ConnectionPoint.Advise(helper, out pdwCookie);
+                helper.m_dwCookie = pdwCookie;
+                helper.m_DeviceFoundDelegate = value;
+                this.m_aEventSinkHelpers.Add(helper);
             }
             finally
             {
@@ -306,12 +306,12 @@ namespace BTSTACKSERVERLib
                 {
                     this.Init();
                 }
-                _IBTGAPEvents_SinkHelper obj2 = new _IBTGAPEvents_SinkHelper();
+                _IBTGAPEvents_SinkHelper helper = new _IBTGAPEvents_SinkHelper();
                 int pdwCookie = 0;
-                this.m_ConnectionPoint.Advise(obj2, out pdwCookie);
-                obj2.m_dwCookie = pdwCookie;
-                obj2.m_DeviceLostDelegate = value;
-                this.m_aEventSinkHelpers.Add(obj2);
+                this.m_ConnectionPoint.Advise(helper, out pdwCookie);
+                helper.m_dwCookie = pdwCookie;
+                helper.m_DeviceLostDelegate = value;
+                this.m_aEventSinkHelpers.Add(helper);
             }
             finally
             {
@@ -366,12 +366,12 @@ namespace BTSTACKSERVERLib
                 {
                     this.Init();
                 }
-                _IBTGAPEvents_SinkHelper obj2 = new _IBTGAPEvents_SinkHelper();
+                _IBTGAPEvents_SinkHelper helper = new _IBTGAPEvents_SinkHelper();
                 int pdwCookie = 0;
-                this.m_ConnectionPoint.Advise(obj2, out pdwCookie);
-                obj2.m_dwCookie = pdwCookie;
-                obj2.m_DeviceFoundNoFiltersDelegate = value;
-                this.m_aEventSinkHelpers.Add(obj2);
+                this.m_ConnectionPoint.Advise(helper, out pdwCookie);
+                helper.m_dwCookie = pdwCookie;
+                helper.m_DeviceFoundNoFiltersDelegate = value;
+                this.m_aEventSinkHelpers.Add(helper);
             }
             finally
             {
@@ -426,12 +426,12 @@ namespace BTSTACKSERVERLib
                 {
                     this.Init();
                 }
-                _IBTGAPEvents_SinkHelper obj2 = new _IBTGAPEvents_SinkHelper();
+                _IBTGAPEvents_SinkHelper helper = new _IBTGAPEvents_SinkHelper();
                 int pdwCookie = 0;
-                this.m_ConnectionPoint.Advise(obj2, out pdwCookie);
-                obj2.m_dwCookie = pdwCookie;
-                obj2.m_InquiryCompleteDelegate = value;
-                this.m_aEventSinkHelpers.Add(obj2);
+                this.m_ConnectionPoint.Advise(helper, out pdwCookie);
+                helper.m_dwCookie = pdwCookie;
+                helper.m_InquiryCompleteDelegate = value;
+                this.m_aEventSinkHelpers.Add(helper);
             }
             finally
             {
@@ -486,12 +486,12 @@ namespace BTSTACKSERVERLib
                 {
                     this.Init();
                 }
-                _IBTGAPEvents_SinkHelper obj2 = new _IBTGAPEvents_SinkHelper();
+                _IBTGAPEvents_SinkHelper helper = new _IBTGAPEvents_SinkHelper();
                 int pdwCookie = 0;
-                this.m_ConnectionPoint.Advise(obj2, out pdwCookie);
-                obj2.m_dwCookie = pdwCookie;
-                obj2.m_LocalServiceStateChangeDelegate = value;
-                this.m_aEventSinkHelpers.Add(obj2);
+                this.m_ConnectionPoint.Advise(helper, out pdwCookie);
+                helper.m_dwCookie = pdwCookie;
+                helper.m_LocalServiceStateChangeDelegate = value;
+                this.m_aEventSinkHelpers.Add(helper);
             }
             finally
             {
@@ -574,12 +574,12 @@ namespace BTSTACKSERVERLib
                 {
                     this.Init();
                 }
-                _IBTMApiEvents_SinkHelper obj2 = new _IBTMApiEvents_SinkHelper();
+                _IBTMApiEvents_SinkHelper helper = new _IBTMApiEvents_SinkHelper();
                 int pdwCookie = 0;
-                this.m_ConnectionPoint.Advise(obj2, out pdwCookie);
-                obj2.m_dwCookie = pdwCookie;
-                obj2.m_DeviceResetDelegate = value;
-                this.m_aEventSinkHelpers.Add(obj2);
+                this.m_ConnectionPoint.Advise(helper, out pdwCookie);
+                helper.m_dwCookie = pdwCookie;
+                helper.m_DeviceResetDelegate = value;
+                this.m_aEventSinkHelpers.Add(helper);
             }
             finally
             {
@@ -634,12 +634,12 @@ namespace BTSTACKSERVERLib
                 {
                     this.Init();
                 }
-                _IBTMApiEvents_SinkHelper obj2 = new _IBTMApiEvents_SinkHelper();
+                _IBTMApiEvents_SinkHelper helper = new _IBTMApiEvents_SinkHelper();
                 int pdwCookie = 0;
-                this.m_ConnectionPoint.Advise(obj2, out pdwCookie);
-                obj2.m_dwCookie = pdwCookie;
-                obj2.m_ConfigurationResetDelegate = value;
-                this.m_aEventSinkHelpers.Add(obj2);
+                this.m_ConnectionPoint.Advise(helper, out pdwCookie);
+                helper.m_dwCookie = pdwCookie;
+                helper.m_ConfigurationResetDelegate = value;
+                this.m_aEventSinkHelpers.Add(helper);
             }
             finally
             {
@@ -694,12 +694,12 @@ namespace BTSTACKSERVERLib
                 {
                     this.Init();
                 }
-                _IBTMApiEvents_SinkHelper obj2 = new _IBTMApiEvents_SinkHelper();
+                _IBTMApiEvents_SinkHelper helper = new _IBTMApiEvents_SinkHelper();
                 int pdwCookie = 0;
-                this.m_ConnectionPoint.Advise(obj2, out pdwCookie);
-                obj2.m_dwCookie = pdwCookie;
-                obj2.m_DeviceStatusDelegate = value;
-                this.m_aEventSinkHelpers.Add(obj2);
+                this.m_ConnectionPoint.Advise(helper, out pdwCookie);
+                helper.m_dwCookie = pdwCookie;
+                helper.m_DeviceStatusDelegate = value;
+                this.m_aEventSinkHelpers.Add(helper);
             }
             finally
             {
@@ -782,12 +782,12 @@ namespace BTSTACKSERVERLib
                 {
                     this.Init();
                 }
-                _IBTDUNApiEvents_SinkHelper obj2 = new _IBTDUNApiEvents_SinkHelper();
+                _IBTDUNApiEvents_SinkHelper helper = new _IBTDUNApiEvents_SinkHelper();
                 int pdwCookie = 0;
-                this.m_ConnectionPoint.Advise(obj2, out pdwCookie);
-                obj2.m_dwCookie = pdwCookie;
-                obj2.m_StateChangeDelegate = value;
-                this.m_aEventSinkHelpers.Add(obj2);
+                this.m_ConnectionPoint.Advise(helper, out pdwCookie);
+                helper.m_dwCookie = pdwCookie;
+                helper.m_StateChangeDelegate = value;
+                this.m_aEventSinkHelpers.Add(helper);
             }
             finally
             {
