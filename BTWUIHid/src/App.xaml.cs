@@ -112,7 +112,7 @@ namespace BTWUIHid
             }
             catch (Exception e)
             {
-                string output = string.Format("{0}{1}{2}", e.Message.ToString(), Environment.NewLine, e.StackTrace.ToString());
+                string output = string.Format("{0}{1}{2}", e.Message, Environment.NewLine, e.StackTrace);
                 Trace.WriteLine(output);
             }
 
@@ -138,7 +138,7 @@ namespace BTWUIHid
             }
             catch (Exception e)
             {
-                string output = string.Format("{0}{1}{2}", e.Message.ToString(), Environment.NewLine, e.StackTrace.ToString());
+                string output = string.Format("{0}{1}{2}", e.Message, Environment.NewLine, e.StackTrace);
                 Trace.WriteLine(output);
             }
             return value;
