@@ -146,7 +146,7 @@ namespace BTWUIHid
 
         public static Boolean IsAppAlreadyRunning(string sDeviceAddr)
         {
-            Boolean isRunn = false;
+            Boolean isRunning = false;
             string deviceAddressArgument = "";
             if (sDeviceAddr != null)
             {
@@ -194,7 +194,7 @@ namespace BTWUIHid
                                         SetForegroundWindow(windowHandle);
                                     }
                                 }
-                                isRunn = true;
+                                isRunning = true;
                                 break;
                             }
                             else
@@ -220,10 +220,10 @@ namespace BTWUIHid
                                 MessageBoxImage icon = MessageBoxImage.Asterisk;
 
                                 // The resource text takes the device name as its {0} argument.
-                                MessageBoxResult result1 = MessageBox.Show(String.Format(messageBoxText, devicename),
+                                MessageBoxResult messageBoxResult = MessageBox.Show(String.Format(messageBoxText, devicename),
                                     caption, button, icon);
 
-                                if (result1 == MessageBoxResult.Yes)
+                                if (messageBoxResult == MessageBoxResult.Yes)
                                 {
                                     foreach (Process p in processCol)
                                     {
@@ -238,7 +238,7 @@ namespace BTWUIHid
                                 }
                                 else
                                 {
-                                    isRunn = true;
+                                    isRunning = true;
                                     m_btwConfig.Uninitialize();
                                     m_btwConfig = null;
                                     break;
@@ -249,7 +249,7 @@ namespace BTWUIHid
                 }
             }
 
-            return isRunn;
+            return isRunning;
         }
 
         // Set the Flow direction of current instance of the window based on UICulture for Hebrew
